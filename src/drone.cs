@@ -316,6 +316,8 @@ public class drone : MonoBehaviour
                 Time.timeScale = (float)1;
             }
         }
+        if (GUI.Button(new Rect(Screen.width - 10 - rsc, Screen.height / 2 - rsc - 5, rsc, rsc), "Missile")) PlayerPrefs.SetInt("FireMissile", 1);
+        if (GUI.Button(new Rect(Screen.width - 10 - rsc, Screen.height / 2 + 5, rsc, rsc), "Guns")) PlayerPrefs.SetInt("FireBullet", 1);
         if (statsPres != 0)
         {
             GUI.BeginGroup(new Rect(Screen.width / 2 - 200, 50, 400, 250));
@@ -680,6 +682,7 @@ public class drone : MonoBehaviour
                                 burned[n] = 1;
                                 PlayerPrefs.SetInt("trollsToast", 1 + PlayerPrefs.GetInt("trollsToast"));
                                 PlayerPrefs.SetInt("trollsToast" + n.ToString(), 1);
+                                PlayerPrefs.SetInt(trolls[n].name + "sToast", 1 + PlayerPrefs.GetInt(trolls[n].name + "sToast"));
                                 missiles[i].localPosition = missilesOrig[i];
                                 Vector3 bla = Vector3.zero;
                                 Quaternion fa = missiles[i].localRotation;
@@ -742,13 +745,14 @@ public class drone : MonoBehaviour
                 {
                     if (!((trolls[o].position - bullets[l].position).magnitude >= 10))
                     {
-                        // A target burns on its seventh hit; every frame a tracer is within 10
-                        // units counts as one hit.
-                        if ((bulletHoles[o] = bulletHoles[o] + 1) > 6)
+                        // A target burns on its seventh hit, and is counted then only; every
+                        // frame a tracer is within 10 units counts as one hit.
+                        if ((bulletHoles[o] = bulletHoles[o] + 1) > 6 && burned[o] == 0)
                         {
                             burned[o] = 1;
                             PlayerPrefs.SetInt("trollsToast", 1 + PlayerPrefs.GetInt("trollsToast"));
                             PlayerPrefs.SetInt("trollsToast" + o.ToString(), 1);
+                            PlayerPrefs.SetInt(trolls[o].name + "sToast", 1 + PlayerPrefs.GetInt(trolls[o].name + "sToast"));
                             bullets[l].localPosition = posOrig[l];
                             Vector3 bla = Vector3.zero;
                             Quaternion fa = bullets[l].localRotation;
