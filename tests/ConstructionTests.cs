@@ -33,10 +33,20 @@ public class ConstructionTests : Scene
         int first = d.narrows;
         Do("frames 30");
         Draw(600, 600, 620, 620);
-        Assert.True(d.narrows > first);
+        Assert.Equal(first + 2, d.narrows);
         Do("frames 61");
         Draw(500, 600);
         Assert.Equal(1, d.narrows);
+    }
+
+    [Fact]
+    public void TouchesDrawThePathOnMobile()
+    {
+        Go("construction", "platform android", "touch 512 740 0 0", "frames 120");
+        for (int i = 0; i < 4; i++) Do("touch 512 " + (450 + 20 * i) + " 0 0", "frames 1");
+        Assert.True(Get<dozer>("bulldozer").narrows >= 3);
+        Do("frames 1");
+        Assert.Equal(0, Get<dozer>("bulldozer").down);
     }
 
     [Fact]
@@ -102,6 +112,19 @@ public class ConstructionTests : Scene
         Do("click 100 100");
         Assert.Equal(1, Time.timeScale);
         Assert.True(!On("camera.workerGUI") && On("camera.smallWorkerGUI"));
+    }
+
+    [Fact]
+    public void TapsOpenTheCourseMenuAndTheHelpPanelAndATapOutsideClosesThem()
+    {
+        Go("construction", "frames 1", "touch 30 700 0 0", "frames 1");
+        Assert.True(On("camera.largeSignGUI"));
+        Do("touch 1000 700 0 0", "frames 1");
+        Assert.Equal(0, Time.timeScale);
+        Assert.True(On("camera.workerGUI"));
+        Do("touch 100 100 0 0", "frames 1");
+        Assert.Equal(1, Time.timeScale);
+        Assert.False(On("camera.largeSignGUI") || On("camera.workerGUI"));
     }
 
     [Fact]

@@ -40,6 +40,17 @@ public class MenuTests : Scene
     }
 
     [Fact]
+    public void TapsWorkLikeClicks()
+    {
+        Go("menu", "frames 1", "touch 100 100 0 0", "frames 1");
+        Assert.True(Drawn("Tutorial") && !On("camera.mainGUI0"));
+        Do("touch 512 52 0 0", "frames 1");
+        Assert.True(On("tut0"));
+        Do("touch 100 100 0 0", "frames 1");
+        Assert.False(On("tut0"));
+    }
+
+    [Fact]
     public void MusicRisesWithThrottleAngAndSmallScreensScaleTheOverlays()
     {
         Go("menu", "pref throttleAng 10.0", "screen 480 320", "frames 1");
