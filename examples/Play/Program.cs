@@ -10,14 +10,13 @@ using UnityEngine;
 
 public static class Play
 {
-    public const string Usage = "usage: Play menu|construction|crane|drone";
     static readonly List<Material> materials = new List<Material>();
 
     public static int Main(string[] args)
     {
         if (args.Length != 1 || !Load(args[0]))
         {
-            Console.WriteLine(Usage);
+            Console.WriteLine("usage: Play menu|construction|crane|drone");
             return 1;
         }
         string line;
