@@ -202,7 +202,7 @@ namespace UnityEngine
         // Bodies move by their velocity and come to rest on a ground collider that they reach.
         static void Step(float dt)
         {
-            foreach (GameObject o in objects.ToArray())
+            foreach (GameObject o in objects)
             {
                 Rigidbody b = o.GetComponent<Rigidbody>();
                 if (!b) continue;
