@@ -49,6 +49,13 @@ public class autoGrab2 : MonoBehaviour
 
        Vector3 v;
 
+  	 	// Delivered items are snapped to their final poses every frame, so physics cannot move
+  	 	// them afterwards.
+  	 	for(int k=0;k<targetIdx;k++){
+		    targetsf[k].position = targetsf2[k].position;
+		    targetsf[k].rotation = targetsf2[k].rotation;
+  	 	}
+
 		// Once every target has been delivered, only the finished marker stays and no array is
 		// indexed past its end.
 		if(targetIdx >= targets.Length){
@@ -60,13 +67,6 @@ public class autoGrab2 : MonoBehaviour
 
   	 	
 
-  	 	// Delivered items are snapped to their final poses every frame, so physics cannot move
-  	 	// them afterwards.
-  	 	for(int k=0;k<targetIdx;k++){
-		    targetsf[k].position = targetsf2[k].position;
-		    targetsf[k].rotation = targetsf2[k].rotation;
-  	 	}
-  	 	
 		// smushIter counts frames from a pickup or drop; the reward markers clear after 250.
 		if(smushIter>0){
 			smushIter++;

@@ -173,7 +173,7 @@ public class dozer : MonoBehaviour
 			}
 		}
 
-		tryIter ++;
+		if(narrows>0) tryIter ++;
 		// Moves to the next arrow when within 1 unit of it, or after 100 frames stuck, so an
 		// obstacle cannot stall the path.
 		if( ((dist3<1) && onarrow<narrows) || (narrows>0 && tryIter>100)){

@@ -185,7 +185,7 @@ public class dozerRb : MonoBehaviour {
 		}
 		
 		
-		tryIter++;
+		if (narrows > 0) tryIter++;
 		// Advance when within 1 unit of the target marker, or after 100 frames without reaching
 		// it, so an unreachable marker can't stall the path.
 		if ((dist < 1.0f && onarrow<narrows) || (narrows > 0 && tryIter > 100)) {

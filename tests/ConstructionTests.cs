@@ -22,6 +22,11 @@ public class ConstructionTests : Scene
         Assert.Equal(0, T("bulldozer").position.y);
         Assert.True(T("bulldozer").forward.z > 0.9f);
         Assert.True(d.mat0.mainTextureOffset.x < -1 && d.mat1.mainTextureOffset.x < -1);
+        Do("frames 200");
+        Draw(300, 300);
+        last = d.arrows[0].transform.position;
+        Do("frames 200");
+        Assert.True(Dist(Flat(T("bulldozer").position), Flat(last)) < 1.1f);
     }
 
     [Fact]
@@ -63,6 +68,11 @@ public class ConstructionTests : Scene
         Do("frames 300");
         Assert.True(Dist(Flat(T("roller").position), Flat(last)) < 1.5f);
         Assert.Equal(0, T("roller").position.y, 3);
+        Do("frames 200");
+        Draw(350, 480);
+        last = r.arrows[0].transform.position;
+        Do("frames 150");
+        Assert.True(Dist(Flat(T("roller").position), Flat(last)) < 1.5f);
     }
 
     [Fact]
@@ -260,7 +270,7 @@ public class ConstructionTests : Scene
         Assert.True(On("crane.rewardGui2"));
         Do("click 850 740", "frames 350");
         Assert.Equal(2, c.targetIdx);
-        Assert.True(Dist(Flat(T("drop2").position), Flat(T("load2").position)) < 2.5f);
+        Assert.Equal(T("drop2").position, T("load2").position);
         Assert.Equal(T("drop1").position, T("load1").position);
         Assert.True(On("crane.finishedGui") && !On("crane.srcGui") && !On("crane.tgtGui"));
     }
