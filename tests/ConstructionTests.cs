@@ -22,11 +22,7 @@ public class ConstructionTests : Scene
         Assert.Equal(0, T("bulldozer").position.y);
         Assert.True(T("bulldozer").forward.z > 0.9f);
         Assert.True(d.mat0.mainTextureOffset.x < -1 && d.mat1.mainTextureOffset.x < -1);
-        Do("frames 200");
-        Draw(300, 300);
-        last = d.arrows[0].transform.position;
-        Do("frames 200");
-        Assert.True(Dist(Flat(T("bulldozer").position), Flat(last)) < 1.1f);
+        DrivesToAOnePointPathAfterIdling("bulldozer", d.arrows, 300, 300, 200, 1.1f);
     }
 
     [Fact]
@@ -68,11 +64,7 @@ public class ConstructionTests : Scene
         Do("frames 300");
         Assert.True(Dist(Flat(T("roller").position), Flat(last)) < 1.5f);
         Assert.Equal(0, T("roller").position.y, 3);
-        Do("frames 200");
-        Draw(350, 480);
-        last = r.arrows[0].transform.position;
-        Do("frames 150");
-        Assert.True(Dist(Flat(T("roller").position), Flat(last)) < 1.5f);
+        DrivesToAOnePointPathAfterIdling("roller", r.arrows, 350, 480, 150, 1.5f);
     }
 
     [Fact]

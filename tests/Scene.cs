@@ -46,4 +46,14 @@ public abstract class Scene
         for (int i = 0; i < xy.Length; i += 2) Do("mouse " + xy[i] + " " + xy[i + 1], "frames 1");
         Do("up", "frames 1");
     }
+
+    // After 200 idle frames, a path of one point is still driven to (not passed at once).
+    protected static void DrivesToAOnePointPathAfterIdling(string vehicle, GameObject[] arrows, int x, int y, int frames, float within)
+    {
+        Do("frames 200");
+        Draw(x, y);
+        Vector3 point = arrows[0].transform.position;
+        Do("frames " + frames);
+        Assert.True(Dist(Flat(T(vehicle).position), Flat(point)) < within);
+    }
 }
