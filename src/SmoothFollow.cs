@@ -569,13 +569,14 @@ public class SmoothFollow : MonoBehaviour {
 				if(d < 20.0f)
 					d = 20.0f;
 			
-			// While in that intro, the camera is held at a height of at least 10 before being
-			// moved, so the intro view stays raised.
+			// While in that intro, the camera is raised to a height of 10 before being moved,
+			// and its height is damped from there, so the intro view stays raised.
 			if(transform.position.y < 10.0f)
 			{
 				Vector3 raised = transform.position;
 				raised.y = 10.0f;
 				transform.position = raised;
+				currentHeight = Mathf.Lerp (raised.y, wantedHeight, heightDamping * Time.deltaTime);
 			}
 		}
 

@@ -245,9 +245,9 @@ public class SmoothFollowGui : MonoBehaviour
             {
                 this.startAngleIter = 0;
             }
-            // Any new touch hides the main overlays, opens the level menu and ends the tutorial;
-            // the mouse branch below does the same on non-mobile platforms.
-            if (touch.phase == TouchPhase.Began)
+            // Any new touch but one on a tutorial button hides the main overlays, opens the level menu
+            // and ends the tutorial; the mouse branch below does the same on non-mobile platforms.
+            if ((touch.phase == TouchPhase.Began) && !this.OnTutButton(touch.position))
             {
                 this.mainGUI0.enabled = false;
                 this.mainGUI1.enabled = false;
@@ -281,7 +281,7 @@ public class SmoothFollowGui : MonoBehaviour
                 }
             }
         }
-        if (((Application.platform != RuntimePlatform.IPhonePlayer) && (Application.platform != RuntimePlatform.Android)) && Input.GetMouseButtonDown(0))
+        if (((Application.platform != RuntimePlatform.IPhonePlayer) && (Application.platform != RuntimePlatform.Android)) && Input.GetMouseButtonDown(0) && !this.OnTutButton(new Vector2(Input.mousePosition.x, Input.mousePosition.y)))
         {
             this.mainGUI0.enabled = false;
             this.mainGUI1.enabled = false;
@@ -382,14 +382,15 @@ public class SmoothFollowGui : MonoBehaviour
             {
                 num17 = 20f;
             }
-            // This height clamp is overwritten below when y is set from num16, so it has no
-            // lasting effect.
+            // The camera is raised to a height of 10 before being moved, and its height is damped
+            // from there, so the intro view stays raised.
             if (base.transform.position.y < 10f)
             {
                 float num18 = 10f;
                 Vector3 position = base.transform.position;
                 position.y = num18;
                 base.transform.position = position;
+                num16 = Mathf.Lerp(num18, num14, this.heightDamping * Time.deltaTime);
             }
         }
         // The camera is placed behind the target along the damped yaw, then given the damped
@@ -402,6 +403,15 @@ public class SmoothFollowGui : MonoBehaviour
         vector2.y = num21;
         base.transform.position = vector2;
         base.transform.LookAt(transform);
+    }
+
+    // While the tutorial shows, a press on its scoop or camera button (drawn by OnGUI after
+    // LateUpdate) is left to that button and does not end the tutorial.
+    private bool OnTutButton(Vector2 point)
+    {
+        int size = (Screen.width >= 970) ? 0x40 : 0x30;
+        point.y = Screen.height - point.y;
+        return (this.doingTut > 0) && (new Rect((float) (Screen.width - 270), 0f, (float) size, (float) size).Contains(point) || new Rect((float) (Screen.width - 190), 0f, (float) size, (float) size).Contains(point));
     }
 
     public virtual void Main()

@@ -34,6 +34,8 @@ public class MenuTests : Scene
         Go("menu", "frames 1", "click 100 100", "click 512 52");
         for (int i = 0; i < 6; i++) Assert.True(On("tut" + i));
         Assert.True(Drawn("scoopTex") && Drawn("cameraTex") && !On("camera.largeSignGUI"));
+        Do("click 790 740", "click 860 740");
+        Assert.True(PlayerPrefs.GetInt("Scoop") == 1 && Time.timeScale == 0 && On("tut0"));
         Do("click 100 100");
         for (int i = 0; i < 6; i++) Assert.False(On("tut" + i));
         Assert.False(Drawn("scoopTex"));
@@ -46,6 +48,8 @@ public class MenuTests : Scene
         Assert.True(Drawn("Tutorial") && !On("camera.mainGUI0"));
         Do("touch 512 52 0 0", "frames 1");
         Assert.True(On("tut0"));
+        Do("touch 790 740 0 0", "frames 1");
+        Assert.True(PlayerPrefs.GetInt("Scoop") == 1 && On("tut0"));
         Do("touch 100 100 0 0", "frames 1");
         Assert.False(On("tut0"));
     }
