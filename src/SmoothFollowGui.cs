@@ -76,15 +76,15 @@ public class SmoothFollowGui : MonoBehaviour
         PlayerPrefs.SetInt("mapview", 1);
         PlayerPrefs.SetInt("textstats", 1);
         PlayerPrefs.SetInt("szoom", 0);
-        PlayerPrefs.SetFloat("throttle", (float) 0);
+        PlayerPrefs.SetFloat("throttle", 0);
         PlayerPrefs.SetInt("trollsToast", 0);
-        PlayerPrefs.SetInt("lapcompleteiter", 0x2710);
-        PlayerPrefs.SetInt("gateiter", 0x2710);
+        PlayerPrefs.SetInt("lapcompleteiter", 10000);
+        PlayerPrefs.SetInt("gateiter", 10000);
         // Writes the serialized selection before reading it back, so "playerid" always equals the
         // Inspector value.
         PlayerPrefs.SetInt("playerid", this.selected);
         this.selected = PlayerPrefs.GetInt("playerid");
-        this.backgroundMusic = (AudioSource) base.gameObject.AddComponent(typeof(AudioSource));
+        this.backgroundMusic = (AudioSource) this.gameObject.AddComponent(typeof(AudioSource));
         this.backgroundMusic.loop = true;
         this.backgroundMusic.playOnAwake = true;
         this.backgroundMusic.clip = this.BackgroundMusic;
@@ -130,88 +130,75 @@ public class SmoothFollowGui : MonoBehaviour
 
     public virtual void OnGUI()
     {
-        float num2;
         int size;
-        int num4;
-        int num5;
-        SmoothFollowGui gui;
         // The music gets louder with "throttleAng": at 10, d is 17 and the volume is 0.2 + 17/64,
         // about 0.47.
         float d = 1.7f * PlayerPrefs.GetFloat("throttleAng");
-        int num = (int) d;
-        if (num > 8)
+        int ang2 = (int) d;
+        if (ang2 > 8)
         {
-            num = 8;
+            ang2 = 8;
         }
         this.backgroundMusic.volume = 0.2f + (d / 64f);
         // Buttons are 64 px on screens at least 970 wide, otherwise 48 px.
         if (Screen.width >= 970)
         {
-            size = 0x40;
+            size = 64;
         }
         else
         {
-            size = 0x30;
+            size = 48;
         }
         // The level menu appears only after the first tap or click; each of the four buttons loads
-        // its own scene, and num2 halves the layout below 600 px width.
+        // its own scene, and ssc halves the layout below 600 px width.
         if (this.largeSign != 0)
         {
-            num2 = 1f;
+            float ssc = 1f;
             if (Screen.width < 600)
             {
-                num2 = 0.5f;
+                ssc = 0.5f;
             }
-            if (GUI.Button(new Rect((Screen.width / 2) - (90f * num2), (Screen.height / 2) - (196f * num2), 190f * num2, 70f * num2), string.Empty, this.myGuiStyle))
+            if (GUI.Button(new Rect((Screen.width / 2) - (90f * ssc), (Screen.height / 2) - (196f * ssc), 190f * ssc, 70f * ssc), string.Empty, this.myGuiStyle))
             {
-                GUI.Button(new Rect((Screen.width / 2) - (90f * num2), (Screen.height / 2) - (196f * num2), 190f * num2, 70f * num2), string.Empty);
+                GUI.Button(new Rect((Screen.width / 2) - (90f * ssc), (Screen.height / 2) - (196f * ssc), 190f * ssc, 70f * ssc), string.Empty);
                 Application.LoadLevel("Scene3");
             }
-            if (GUI.Button(new Rect((Screen.width / 2) - (90f * num2), (Screen.height / 2) - (106f * num2), 190f * num2, 70f * num2), string.Empty, this.myGuiStyle))
+            if (GUI.Button(new Rect((Screen.width / 2) - (90f * ssc), (Screen.height / 2) - (106f * ssc), 190f * ssc, 70f * ssc), string.Empty, this.myGuiStyle))
             {
-                GUI.Button(new Rect((Screen.width / 2) - (90f * num2), (Screen.height / 2) - (106f * num2), 190f * num2, 70f * num2), string.Empty);
+                GUI.Button(new Rect((Screen.width / 2) - (90f * ssc), (Screen.height / 2) - (106f * ssc), 190f * ssc, 70f * ssc), string.Empty);
                 Application.LoadLevel("Scene0");
             }
-            if (GUI.Button(new Rect((Screen.width / 2) - (90f * num2), (Screen.height / 2) - (11f * num2), 190f * num2, 70f * num2), string.Empty, this.myGuiStyle))
+            if (GUI.Button(new Rect((Screen.width / 2) - (90f * ssc), (Screen.height / 2) - (11f * ssc), 190f * ssc, 70f * ssc), string.Empty, this.myGuiStyle))
             {
-                GUI.Button(new Rect((Screen.width / 2) - (90f * num2), (Screen.height / 2) - (11f * num2), 190f * num2, 70f * num2), string.Empty);
+                GUI.Button(new Rect((Screen.width / 2) - (90f * ssc), (Screen.height / 2) - (11f * ssc), 190f * ssc, 70f * ssc), string.Empty);
                 Application.LoadLevel("Scene1");
             }
-            if (GUI.Button(new Rect((Screen.width / 2) - (90f * num2), (Screen.height / 2) + (66f * num2), 190f * num2, 70f * num2), string.Empty, this.myGuiStyle))
+            if (GUI.Button(new Rect((Screen.width / 2) - (90f * ssc), (Screen.height / 2) + (66f * ssc), 190f * ssc, 70f * ssc), string.Empty, this.myGuiStyle))
             {
-                GUI.Button(new Rect((Screen.width / 2) - (90f * num2), (Screen.height / 2) + (66f * num2), 190f * num2, 70f * num2), string.Empty);
+                GUI.Button(new Rect((Screen.width / 2) - (90f * ssc), (Screen.height / 2) + (66f * ssc), 190f * ssc, 70f * ssc), string.Empty);
                 Application.LoadLevel("Scene2");
             }
         }
         // The Tutorial button shows only while doingTut is 0; pressing it reveals every tutorial
         // overlay and the small sign.
-        if ((this.doingTut == 0) && GUI.Button(new Rect((float) ((Screen.width / 2) - (size * 2)), (float) ((Screen.height - 20) - size), (float) (4 * size), (float) size), "Tutorial"))
+        if ((this.doingTut == 0) && GUI.Button(new Rect((Screen.width / 2) - (size * 2), (Screen.height - 20) - size, 4 * size, size), "Tutorial"))
         {
             this.doingTut = 1;
-            for (num4 = 0; num4 < this.tutGuiTex.Length; num4++)
+            for (int i = 0; i < this.tutGuiTex.Length; i++)
             {
-                this.tutGuiTex[num4].enabled = true;
+                this.tutGuiTex[i].enabled = true;
             }
             this.smallSignGUI.enabled = true;
         }
-        if ((this.doingTut > 0) && GUI.Button(new Rect((float) (Screen.width - 270), (float) 0, (float) size, (float) size), this.scoopTex))
+        if ((this.doingTut > 0) && GUI.Button(new Rect(Screen.width - 270, 0, size, size), this.scoopTex))
         {
             PlayerPrefs.SetInt("Scoop", 1);
         }
         // The camera button toggles cameraPres, and with it the game clock, between frozen
         // (timeScale 0) and normal (timeScale 1).
-        if ((this.doingTut > 0) && GUI.Button(new Rect((float) (Screen.width - 190), (float) 0, (float) size, (float) size), this.cameraTex))
+        if ((this.doingTut > 0) && GUI.Button(new Rect(Screen.width - 190, 0, size, size), this.cameraTex))
         {
-            gui = this;
-            if (this.cameraPres != 0)
-            {
-                num5 = 0;
-            }
-            else
-            {
-                num5 = 1;
-            }
-            gui.cameraPres = num5;
+            this.cameraPres = (this.cameraPres != 0) ? 0 : 1;
             if (this.cameraPres != 0)
             {
                 Time.timeScale = 0f;
@@ -225,21 +212,16 @@ public class SmoothFollowGui : MonoBehaviour
 
     public virtual void LateUpdate()
     {
-        int num3;
-        int num4;
-        int num6;
-        int num9;
-        int num10;
         // Without a target there is no camera work, and the whole frame, touch handling included,
         // is skipped.
         if (!this.target)
         {
             return;
         }
-        int num2 = Input.touchCount;
-        for (num3 = 0; num3 < num2; num3++)
+        int touchCount = Input.touchCount;
+        for (int i = 0; i < touchCount; i++)
         {
-            Touch touch = Input.GetTouch(num3);
+            Touch touch = Input.GetTouch(i);
             Vector2 deltaPosition = touch.deltaPosition;
             if ((touch.position.x > 150f) && (touch.position.y > 150f))
             {
@@ -257,11 +239,9 @@ public class SmoothFollowGui : MonoBehaviour
                 this.largeSign = 1;
                 if (this.doingTut > 0)
                 {
-                    num6 = 0;
-                    while (num6 < this.tutGuiTex.Length)
+                    for (int j = 0; j < this.tutGuiTex.Length; j++)
                     {
-                        this.tutGuiTex[num6].enabled = false;
-                        num6++;
+                        this.tutGuiTex[j].enabled = false;
                     }
                     this.smallSignGUI.enabled = false;
                 }
@@ -291,40 +271,20 @@ public class SmoothFollowGui : MonoBehaviour
             this.largeSign = 1;
             if (this.doingTut > 0)
             {
-                num9 = 0;
-                while (num9 < this.tutGuiTex.Length)
+                for (int i = 0; i < this.tutGuiTex.Length; i++)
                 {
-                    this.tutGuiTex[num9].enabled = false;
-                    num9++;
+                    this.tutGuiTex[i].enabled = false;
                 }
                 this.smallSignGUI.enabled = false;
             }
             this.doingTut = 0;
         }
         // The large sign is visible only while no tutorial is showing.
-        GUITexture gUITexture = this.largeSignGUI;
-        if (this.doingTut != 0)
-        {
-            num4 = 0;
-        }
-        else
-        {
-            num4 = 1;
-        }
-        gUITexture.enabled = num4 != 0;
-        string key = "mainGUI0disabled";
-        if (this.mainGUI0.enabled)
-        {
-            num10 = 0;
-        }
-        else
-        {
-            num10 = 1;
-        }
-        PlayerPrefs.SetInt(key, num10);
+        this.largeSignGUI.enabled = this.doingTut == 0;
+        PlayerPrefs.SetInt("mainGUI0disabled", this.mainGUI0.enabled ? 0 : 1);
         // Computed here but not used in the rest of this method.
-        float num11 = Screen.width >= 970 ? ((float) 6) : ((float) 4.4f);
-        int num5 = (int) (num11 * PlayerPrefs.GetFloat("throttleAng"));
+        float inc2 = Screen.width >= 970 ? 6f : 4.4f;
+        int p2 = (int) (inc2 * PlayerPrefs.GetFloat("throttleAng"));
         if (this.mainGUIinit == 1)
         {
             this.angle = 0f;
@@ -335,10 +295,10 @@ public class SmoothFollowGui : MonoBehaviour
         {
             this.angle += 1f;
         }
-        int num7 = PlayerPrefs.GetInt("finished");
+        int finished = PlayerPrefs.GetInt("finished");
         // Once "finished" is set the throttle is held at 0; otherwise it is published, then decays
         // by 10% per frame.
-        if (num7 != 0)
+        if (finished != 0)
         {
             this.throttle = 0f;
         }
@@ -348,7 +308,7 @@ public class SmoothFollowGui : MonoBehaviour
             this.throttle *= 0.9f;
         }
         // Vehicles switch after 601 frames each, wrapping to index 0; targets must not be empty.
-        Transform transform = this.targets[this.bullDzExcTexIdx];
+        Transform followTarget = this.targets[this.bullDzExcTexIdx];
         this.bullDzExcTexIdxIter++;
         if (this.bullDzExcTexIdxIter > 600)
         {
@@ -359,59 +319,56 @@ public class SmoothFollowGui : MonoBehaviour
                 this.bullDzExcTexIdx = 0;
             }
         }
-        float num13 = transform.eulerAngles.y + this.angle;
+        float wantedRotationAngle = followTarget.eulerAngles.y + this.angle;
         // viewMode 1 orbits at a world-space angle and ignores the vehicle's heading.
         if (this.viewMode == 1)
         {
-            num13 = this.angle;
+            wantedRotationAngle = this.angle;
         }
-        float num14 = transform.position.y + this.height;
-        float current = base.transform.eulerAngles.y;
-        float num16 = base.transform.position.y;
-        current = Mathf.LerpAngle(current, num13, this.rotationDamping * Time.deltaTime);
-        Quaternion quaternion = Quaternion.Euler(0f, current, 0f);
-        float num17 = this.distance;
-        num16 = Mathf.Lerp(num16, num14, this.heightDamping * Time.deltaTime);
+        float wantedHeight = followTarget.position.y + this.height;
+        float currentRotationAngle = this.transform.eulerAngles.y;
+        float currentHeight = this.transform.position.y;
+        currentRotationAngle = Mathf.LerpAngle(currentRotationAngle, wantedRotationAngle, this.rotationDamping * Time.deltaTime);
+        Quaternion currentRotation = Quaternion.Euler(0f, currentRotationAngle, 0f);
+        float d = this.distance;
+        currentHeight = Mathf.Lerp(currentHeight, wantedHeight, this.heightDamping * Time.deltaTime);
         // Intro zoom: the distance shrinks by 0.2 per frame from 100 and stops at 20, after about
         // 400 frames.
         if (this.mainGUIinit == 0)
         {
-            num17 = 100f - this.distIter;
+            d = 100f - this.distIter;
             this.distIter += 0.2f;
-            if (num17 < 20f)
+            if (d < 20f)
             {
-                num17 = 20f;
+                d = 20f;
             }
             // The camera is raised to a height of 10 before being moved, and its height is damped
             // from there, so the intro view stays raised.
-            if (base.transform.position.y < 10f)
+            if (this.transform.position.y < 10f)
             {
-                float num18 = 10f;
-                Vector3 position = base.transform.position;
-                position.y = num18;
-                base.transform.position = position;
-                num16 = Mathf.Lerp(num18, num14, this.heightDamping * Time.deltaTime);
+                Vector3 raised = this.transform.position;
+                raised.y = 10f;
+                this.transform.position = raised;
+                currentHeight = Mathf.Lerp(raised.y, wantedHeight, this.heightDamping * Time.deltaTime);
             }
         }
         // The camera is placed behind the target along the damped yaw, then given the damped
         // height and made to face the target.
-        base.transform.position = transform.position;
-        base.transform.position -= quaternion * Vector3.forward * num17;
-        float y = num16;
-        Vector3 vector2 = base.transform.position;
-        float num21 = y;
-        vector2.y = num21;
-        base.transform.position = vector2;
-        base.transform.LookAt(transform);
+        this.transform.position = followTarget.position;
+        this.transform.position -= currentRotation * Vector3.forward * d;
+        Vector3 pos = this.transform.position;
+        pos.y = currentHeight;
+        this.transform.position = pos;
+        this.transform.LookAt(followTarget);
     }
 
     // While the tutorial shows, a press on its scoop or camera button (drawn by OnGUI after
     // LateUpdate) is left to that button and does not end the tutorial.
     private bool OnTutButton(Vector2 point)
     {
-        int size = (Screen.width >= 970) ? 0x40 : 0x30;
+        int size = (Screen.width >= 970) ? 64 : 48;
         point.y = Screen.height - point.y;
-        return (this.doingTut > 0) && (new Rect((float) (Screen.width - 270), 0f, (float) size, (float) size).Contains(point) || new Rect((float) (Screen.width - 190), 0f, (float) size, (float) size).Contains(point));
+        return (this.doingTut > 0) && (new Rect(Screen.width - 270, 0, size, size).Contains(point) || new Rect(Screen.width - 190, 0, size, size).Contains(point));
     }
 
     public virtual void Main()
