@@ -119,7 +119,7 @@ public class drone : MonoBehaviour
         amReaper = PlayerPrefs.GetInt("amreaper");
         if (Screen.width < 970)
         {
-            zfactor *= (float)0.4;
+            zfactor *= 0.4f;
         }
         if (amReaper != 0)
         {
@@ -194,8 +194,8 @@ public class drone : MonoBehaviour
             // must be long enough for every placed arrow.
             for (q = 1; q < target.Length - 1; q++)
             {
-                float steps = (float)0.15;
-                float a_ = (float)0.1;
+                float steps = 0.15f;
+                float a_ = 0.1f;
                 do
                 {
                     GameObject tempo = (GameObject)Instantiate(GameObject.Find("zarrow"));
@@ -214,13 +214,13 @@ public class drone : MonoBehaviour
                     float bz = -2 * p0.z + 2 * p1.z;
                     float cz = p0.z + p1.z;
                     Vector3 Q = default(Vector3);
-                    float N = (float)0.5 * a_ * a_;
-                    float O = (float)0.5 * a_;
-                    float P = (float)0.5;
+                    float N = 0.5f * a_ * a_;
+                    float O = 0.5f * a_;
+                    float P = 0.5f;
                     float Px = N * ax + O * bx + P * cx;
                     float Pz = N * az + O * bz + P * cz;
                     float Dx = a_;
-                    float Dy = (float)0.5;
+                    float Dy = 0.5f;
                     float Dz = 0;
                     float tx = Dx * ax + Dy * bx + Dz * cx;
                     float ty = Dx * ay + Dy * by + Dz * cy;
@@ -230,7 +230,7 @@ public class drone : MonoBehaviour
                     Q.x = Px;
                     // Arrows sit at a fixed height of 0.5, so the curve's y is used only for the
                     // heading.
-                    Q.y = (float)0.5;
+                    Q.y = 0.5f;
                     Q.z = Pz;
                     tempo.transform.position = Q;
                     tempo.transform.LookAt(Q + direc);
@@ -246,15 +246,14 @@ public class drone : MonoBehaviour
         // placed size and heading.
         for (r = 0; r < narrows - 1; r++)
         {
-            float tdist = (float)0.05 + (float)1.02 * ((arrows[r].transform.position - arrows[r + 1].transform.position).magnitude);
+            float tdist = 0.05f + 1.02f * ((arrows[r].transform.position - arrows[r + 1].transform.position).magnitude);
             Vector3 tscal = arrows[r].transform.localScale;
-            float wid_ = tscal.z = tdist;
-            Vector3 _ = arrows[r].transform.localScale = tscal;
-            float depth_ = (float)8;
+            tscal.z = tdist;
+            arrows[r].transform.localScale = tscal;
             Vector3 tscal2 = arrows[r].transform.localScale;
-            float len_ = tscal2.x = depth_;
-            Vector3 __ = arrows[r].transform.localScale = tscal2;
-            arrows[r].transform.position = (arrows[r].transform.position + arrows[r + 1].transform.position) * (float)0.5;
+            tscal2.x = 8;
+            arrows[r].transform.localScale = tscal2;
+            arrows[r].transform.position = (arrows[r].transform.position + arrows[r + 1].transform.position) * 0.5f;
             arrows[r].transform.LookAt(arrows[r + 1].transform.position);
         }
     }
@@ -300,20 +299,16 @@ public class drone : MonoBehaviour
         int rsc = Screen.width < 970 ? 48 : 64;
         if (PlayerPrefs.GetInt("textstats") != 0 && GUI.Button(new Rect(Screen.width - 33 - 3 * rsc, 0, rsc, rsc), checkListTex))
         {
-            drone _ = this;
-            int __;
             // Toggles the checklist; the game is paused (timeScale 0) while it is open, and Update
             // and LateUpdate return early during the pause.
-            if (statsPres != 0) __ = 0;
-            else __ = 1;
-            _.statsPres = __;
+            statsPres = (statsPres != 0) ? 0 : 1;
             if (statsPres != 0)
             {
                 Time.timeScale = 0;
             }
             else
             {
-                Time.timeScale = (float)1;
+                Time.timeScale = 1;
             }
         }
         if (GUI.Button(new Rect(Screen.width - 10 - rsc, Screen.height / 2 - rsc - 5, rsc, rsc), "Missile")) PlayerPrefs.SetInt("FireMissile", 1);
@@ -321,19 +316,19 @@ public class drone : MonoBehaviour
         if (statsPres != 0)
         {
             GUI.BeginGroup(new Rect(Screen.width / 2 - 200, 50, 400, 250));
-            GUI.Box(new Rect((float)0, (float)0, (float)400, (float)250), string.Empty);
-            GUI.Label(new Rect((float)20, (float)10, (float)96, (float)96), tankTexture);
-            GUI.Label(new Rect((float)150, (float)10, (float)96, (float)96), hmmvvTexture);
-            GUI.Label(new Rect((float)290, (float)10, (float)96, (float)96), jeepTexture);
-            GUI.Label(new Rect((float)20, (float)125, (float)96, (float)96), buildingTexture);
-            GUI.Label(new Rect((float)150, (float)125, (float)96, (float)96), bunkerTexture);
-            GUI.Label(new Rect((float)290, (float)125, (float)96, (float)96), howitzerTexture);
-            GUI.Label(new Rect((float)58, (float)101, (float)60, (float)30), PlayerPrefs.GetInt("tanksToast") + "/1");
-            GUI.Label(new Rect((float)188, (float)101, (float)60, (float)30), PlayerPrefs.GetInt("hmmvvsToast") + "/1");
-            GUI.Label(new Rect((float)328, (float)101, (float)60, (float)30), PlayerPrefs.GetInt("jeepsToast") + "/2");
-            GUI.Label(new Rect((float)58, (float)215, (float)60, (float)30), Mathf.Min(6, PlayerPrefs.GetInt("buildingsToast")) + "/6");
-            GUI.Label(new Rect((float)188, (float)215, (float)60, (float)30), PlayerPrefs.GetInt("bunkersToast") + "/2");
-            GUI.Label(new Rect((float)328, (float)215, (float)60, (float)30), PlayerPrefs.GetInt("howitzersToast") + "/2");
+            GUI.Box(new Rect(0, 0, 400, 250), string.Empty);
+            GUI.Label(new Rect(20, 10, 96, 96), tankTexture);
+            GUI.Label(new Rect(150, 10, 96, 96), hmmvvTexture);
+            GUI.Label(new Rect(290, 10, 96, 96), jeepTexture);
+            GUI.Label(new Rect(20, 125, 96, 96), buildingTexture);
+            GUI.Label(new Rect(150, 125, 96, 96), bunkerTexture);
+            GUI.Label(new Rect(290, 125, 96, 96), howitzerTexture);
+            GUI.Label(new Rect(58, 101, 60, 30), PlayerPrefs.GetInt("tanksToast") + "/1");
+            GUI.Label(new Rect(188, 101, 60, 30), PlayerPrefs.GetInt("hmmvvsToast") + "/1");
+            GUI.Label(new Rect(328, 101, 60, 30), PlayerPrefs.GetInt("jeepsToast") + "/2");
+            GUI.Label(new Rect(58, 215, 60, 30), Mathf.Min(6, PlayerPrefs.GetInt("buildingsToast")) + "/6");
+            GUI.Label(new Rect(188, 215, 60, 30), PlayerPrefs.GetInt("bunkersToast") + "/2");
+            GUI.Label(new Rect(328, 215, 60, 30), PlayerPrefs.GetInt("howitzersToast") + "/2");
             GUI.EndGroup();
         }
         // The thresholds here must match the totals shown in the checklist above. Once the runway
@@ -360,8 +355,8 @@ public class drone : MonoBehaviour
         }
         if (PlayerPrefs.GetInt("mapview") != 0)
         {
-            GUI.BeginGroup(new Rect((float)0, 0.7f * Screen.height, 0.3f * Screen.width, 0.3f * Screen.height));
-            GUI.Box(new Rect((float)0, (float)0, 0.3f * Screen.width, 0.3f * Screen.height), string.Empty);
+            GUI.BeginGroup(new Rect(0, 0.7f * Screen.height, 0.3f * Screen.width, 0.3f * Screen.height));
+            GUI.Box(new Rect(0, 0, 0.3f * Screen.width, 0.3f * Screen.height), string.Empty);
             float maxr = 0;
             int k;
             for (k = 0; k < trolls.Length; k++)
@@ -378,7 +373,7 @@ public class drone : MonoBehaviour
             }
             // When no target is left, the runway distance scales the map instead, so the divisions
             // below never use zero.
-            if (maxr < (float)0.0001)
+            if (maxr < 0.0001f)
             {
                 maxr = (runwayXform.position - transform.position).magnitude;
             }
@@ -387,7 +382,7 @@ public class drone : MonoBehaviour
             float screenFact = zfactor * 1500;
             if (missionTargets.enabled)
             {
-                screenFact *= (float)0.2;
+                screenFact *= 0.2f;
             }
             int l;
             for (l = 0; l < trolls.Length; l++)
@@ -397,22 +392,22 @@ public class drone : MonoBehaviour
                     Vector3 ss = trolls[l].position - transform.position;
                     float sx = ss.x * screenFact / maxr;
                     float sz = -ss.z * screenFact / maxr;
-                    GUI.Label(new Rect((float)(0.15 * Screen.width - 8 + sx), (float)(sz + 0.15 * Screen.height - 8), (float)16, (float)16), enemyTex);
+                    GUI.Label(new Rect((float)(0.15 * Screen.width - 8 + sx), (float)(sz + 0.15 * Screen.height - 8), 16, 16), enemyTex);
                 }
             }
             Vector3 sss = runwayXform.position - transform.position;
             float sx2 = sss.x * screenFact / maxr;
             float sz2 = -sss.z * screenFact / maxr;
-            GUI.Label(new Rect((float)(0.15 * Screen.width - 8 + sx2), (float)(sz2 + 0.15 * Screen.height - 8), (float)16, (float)16), airfield);
+            GUI.Label(new Rect((float)(0.15 * Screen.width - 8 + sx2), (float)(sz2 + 0.15 * Screen.height - 8), 16, 16), airfield);
             Matrix4x4 matrixBackup = GUI.matrix;
-            Vector2 pivot_ = default(Vector2);
-            var _tempRect3 = new Rect((float)(0.15 * Screen.width - 8), (float)(0.15 * Screen.height - 8), (float)16, (float)16);
-            pivot_.x = _tempRect3.x + (_tempRect3.width * (float)0.5);
-            pivot_.y = _tempRect3.y + (_tempRect3.height * (float)0.5);
+            Vector2 pivot = default(Vector2);
+            Rect ownShipRect = new Rect((float)(0.15 * Screen.width - 8), (float)(0.15 * Screen.height - 8), 16, 16);
+            pivot.x = ownShipRect.x + (ownShipRect.width * 0.5f);
+            pivot.y = ownShipRect.y + (ownShipRect.height * 0.5f);
             // Turns the own-ship icon by the yaw, 57.29583 × atan2(x, z) in degrees, around its
             // own centre; the matrix is restored afterwards so later GUI is not rotated.
-            GUIUtility.RotateAroundPivot((float)(57.29583 * Mathf.Atan2(transform.forward.x, transform.forward.z)), pivot_);
-            GUI.DrawTexture(_tempRect3, ownShipTex);
+            GUIUtility.RotateAroundPivot((float)(57.29583 * Mathf.Atan2(transform.forward.x, transform.forward.z)), pivot);
+            GUI.DrawTexture(ownShipRect, ownShipTex);
             GUI.matrix = matrixBackup;
             GUI.EndGroup();
         }
@@ -421,9 +416,9 @@ public class drone : MonoBehaviour
             // The bar shrinks 1 pixel for every 2 damage, from 128 down to 0 at 256, which is the
             // same value that ends the game.
             int sy = Mathf.Max(0, 128 - damage / 2);
-            var _tempRect2 = damageBar.pixelInset;
-            float width_ = _tempRect2.width = sy;
-            Rect _ = damageBar.pixelInset = _tempRect2;
+            Rect inset = damageBar.pixelInset;
+            inset.width = sy;
+            damageBar.pixelInset = inset;
             if (damage >= 256)
             {
                 gameOverGui.enabled = true;
@@ -464,7 +459,7 @@ public class drone : MonoBehaviour
     public virtual void Update()
     {
         // Skips all motion while paused, since the checklist sets timeScale to 0.
-        if (Time.timeScale < (float)0.0001) return;
+        if (Time.timeScale < 0.0001f) return;
         CharacterController controller = (CharacterController)GetComponent(typeof(CharacterController));
         // The "target attained" banner hides 120 frames after its counter was last reset to 0 by a
         // kill.
@@ -474,7 +469,7 @@ public class drone : MonoBehaviour
         }
         if (PlayerPrefs.GetInt("playerid") == id)
         {
-            PlayerPrefs.SetFloat("throttleAng", (float)totalThRot / 3.9f);
+            PlayerPrefs.SetFloat("throttleAng", totalThRot / 3.9f);
             if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
             {
                 Vector3 accel = Input.acceleration;
@@ -489,20 +484,20 @@ public class drone : MonoBehaviour
                 // does not make the drone shake.
                 a = fHysterFilter(a, (float)(57.29578 * Mathf.Atan2(accel.x, -accel.z)), 1);
                 b = fHysterFilter(b, (float)(57.29578 * Mathf.Atan2(accel.y, -accel.z)), 1);
-                tilt1 = (float)0.5 * tilt1 + (float)1 * a;
-                tilt2 = (float)0.5 * tilt2 + (float)1 * b;
+                tilt1 = 0.5f * tilt1 + 1 * a;
+                tilt2 = 0.5f * tilt2 + 1 * b;
                 throttle = PlayerPrefs.GetFloat("throttle");
             }
             else
             {
                 throttle = Input.GetAxis("Vertical");
-                transform.RotateAround(transform.position, transform.forward, (float)30 * steer);
+                transform.RotateAround(transform.position, transform.forward, 30 * steer);
                 totala += -Input.GetAxis("Vertical");
                 totalb += -Input.GetAxis("Horizontal");
-                a = fHysterFilter(a, totala, (float)3);
-                b = fHysterFilter(b, totalb, (float)3);
-                tilt1 = (float)0.5 * tilt1 - (float)0.5 * a;
-                tilt2 = (float)0.5 * tilt2 + (float)0.5 * b;
+                a = fHysterFilter(a, totala, 3);
+                b = fHysterFilter(b, totalb, 3);
+                tilt1 = 0.5f * tilt1 - 0.5f * a;
+                tilt2 = 0.5f * tilt2 + 0.5f * b;
             }
         }
         // Accumulated throttle only changes while the result stays strictly between 0 and 80; a
@@ -515,104 +510,93 @@ public class drone : MonoBehaviour
         {
             totalThRot = 0;
         }
-        if (throttle > (float)0.01)
+        if (throttle > 0.01f)
         {
             throttleLast = throttle;
         }
-        throttleLast *= (float)0.99;
+        throttleLast *= 0.99f;
         Vector3 moveDirection = Vector3.zero;
         int finished = PlayerPrefs.GetInt("finished");
         if (finished != 0)
         {
-            totalThRot *= (float)0.99;
+            totalThRot *= 0.99f;
         }
         if (PlayerPrefs.GetInt("playerid") == id)
         {
-            float fa = (float)0.15 * tilt1;
-            Vector3 _ = gameObject.transform.localEulerAngles;
-            float _x = _.x = fa;
-            Vector3 __ = gameObject.transform.localEulerAngles = _;
-            float fb = ((float)gameObject.transform.localEulerAngles.y + (float)-0.02 * tilt2);
-            Vector3 ___ = gameObject.transform.localEulerAngles;
-            float _x2 = ___.y = fb;
-            Vector3 ____ = gameObject.transform.localEulerAngles = ___;
-            float fc = (float)0.4 * tilt2;
-            Vector3 _____ = gameObject.transform.localEulerAngles;
-            float _x3 = _____.z = fc;
-            Vector3 ______ = gameObject.transform.localEulerAngles = _____;
+            float fa = 0.15f * tilt1;
+            Vector3 angles = gameObject.transform.localEulerAngles;
+            angles.x = fa;
+            gameObject.transform.localEulerAngles = angles;
+            float fb = (gameObject.transform.localEulerAngles.y + -0.02f * tilt2);
+            angles = gameObject.transform.localEulerAngles;
+            angles.y = fb;
+            gameObject.transform.localEulerAngles = angles;
+            float fc = 0.4f * tilt2;
+            angles = gameObject.transform.localEulerAngles;
+            angles.z = fc;
+            gameObject.transform.localEulerAngles = angles;
             Vector3 forward = gameObject.transform.TransformDirection(Vector3.forward);
             Vector3 up = gameObject.transform.TransformDirection(Vector3.up);
-            v = ((float)20 + (float)20 * speed) * forward - (float)2 * up;
+            v = (20 + 20 * speed) * forward - 2 * up;
             // Altitude is capped at 40 units per level.
-            if (gameObject.transform.position.y > (float)40 * level)
+            if (gameObject.transform.position.y > 40f * level)
             {
-                float y_ = (float)40 * level;
-                Vector3 _____2 = gameObject.transform.position;
-                float _x2_ = _____2.y = y_;
-                Vector3 ______2 = gameObject.transform.position = _____2;
+                Vector3 pos = gameObject.transform.position;
+                pos.y = 40f * level;
+                gameObject.transform.position = pos;
             }
             if (flying == 0)
             {
-                v *= (float)0.1;
+                v *= 0.1f;
             }
             // Forward speed grows with accumulated throttle: at totalThRot 40 and speed 0, each
             // frame moves 0.08 × 20 = 1.6 units forward, plus the constant downward drift.
-            moveDirection += ((totalThRot) * (float)0.002 * v);
-            height += (float)0.03 * v.y;
-            moveDirection.y += -(float)0.1;
+            moveDirection += (totalThRot * 0.002f * v);
+            height += 0.03f * v.y;
+            moveDirection.y += -0.1f;
         }
         int fl;
         for (fl = 0; fl < flapsL.Length; fl++)
         {
-            float fb = (float)1.1 * tilt2;
+            float fb = 1.1f * tilt2;
             float fc;
             // Each flap only deflects one way: the left flap takes positive roll input and the
             // right flap negative; the other side is held at 0.
-            if (fb < 0) fb = (float)0;
-            fc = (float)-1.1 * tilt2;
-            if (fc < 0) fc = (float)0;
-            {
-                Vector3 _ = flapsL[fl].localEulerAngles;
-                float _x_ = _.x = fb;
-                Vector3 __ = flapsL[fl].localEulerAngles = _;
-            }
-            {
-                Vector3 _ = flapsR[fl].localEulerAngles;
-                float _x_ = _.x = fc;
-                Vector3 __ = flapsR[fl].localEulerAngles = _;
-            }
+            if (fb < 0) fb = 0;
+            fc = -1.1f * tilt2;
+            if (fc < 0) fc = 0;
+            Vector3 angles = flapsL[fl].localEulerAngles;
+            angles.x = fb;
+            flapsL[fl].localEulerAngles = angles;
+            angles = flapsR[fl].localEulerAngles;
+            angles.x = fc;
+            flapsR[fl].localEulerAngles = angles;
         }
         if (flying != 0)
         {
             // The gear swings 0.4° per frame, so fully retracting from 0 to 90 takes 225 frames;
             // past 60° it is hidden.
-            landingGearAng += (float)0.4;
-            if (landingGearAng > (float)90)
+            landingGearAng += 0.4f;
+            if (landingGearAng > 90)
             {
-                landingGearAng = (float)90;
+                landingGearAng = 90;
             }
         }
         else
         {
-            landingGearAng -= (float)0.4;
+            landingGearAng -= 0.4f;
             if (landingGearAng < 0)
             {
-                landingGearAng = (float)0;
+                landingGearAng = 0;
             }
         }
-        {
-            float _x_ = landingGearAng;
-            Vector3 _ = landingGear[0].localEulerAngles;
-            float _x = _.x = _x_;
-            Vector3 __ = landingGear[0].localEulerAngles = _;
-        }
-        {
-            float _x_ = -landingGearAng;
-            Vector3 _ = landingGear[1].localEulerAngles;
-            float _x = _.x = _x_;
-            Vector3 __ = landingGear[1].localEulerAngles = _;
-        }
-        if (landingGearAng > (float)60)
+        Vector3 gearAngles = landingGear[0].localEulerAngles;
+        gearAngles.x = landingGearAng;
+        landingGear[0].localEulerAngles = gearAngles;
+        gearAngles = landingGear[1].localEulerAngles;
+        gearAngles.x = -landingGearAng;
+        landingGear[1].localEulerAngles = gearAngles;
+        if (landingGearAng > 60)
         {
             landingGearRender[0].renderer.enabled = false;
             landingGearRender[1].renderer.enabled = false;
@@ -662,13 +646,13 @@ public class drone : MonoBehaviour
                     // The later blends override the earlier ones, so during the first 15 frames
                     // the missile keeps 90% of its launch heading and the turn toward the target
                     // grows step by step.
-                    if (firingIter[i] < 50) v = (float)0.5 * v + (float)0.5 * missiles[i].forward;
-                    if (firingIter[i] < 30) v = (float)0.3 * v + (float)0.7 * missiles[i].forward;
-                    if (firingIter[i] < 15) v = (float)0.1 * v + (float)0.9 * missiles[i].forward;
+                    if (firingIter[i] < 50) v = 0.5f * v + 0.5f * missiles[i].forward;
+                    if (firingIter[i] < 30) v = 0.3f * v + 0.7f * missiles[i].forward;
+                    if (firingIter[i] < 15) v = 0.1f * v + 0.9f * missiles[i].forward;
                     v = v.normalized;
                     // Step size grows with throttle and flight time but is capped at 4 units per
                     // frame.
-                    float step = Mathf.Min(4, (float)0.05 * totalThRot + (firingIter[i] * (float)0.05));
+                    float step = Mathf.Min(4, 0.05f * totalThRot + (firingIter[i] * 0.05f));
                     missiles[i].position = missiles[i].position + step * v;
                     if (lock_ < 0) missiles[i].position = missiles[i].position + 1 * v;
                     missiles[i].LookAt(missiles[i].position + 18 * v);
@@ -684,9 +668,8 @@ public class drone : MonoBehaviour
                                 PlayerPrefs.SetInt("trollsToast" + n.ToString(), 1);
                                 PlayerPrefs.SetInt(trolls[n].name + "sToast", 1 + PlayerPrefs.GetInt(trolls[n].name + "sToast"));
                                 missiles[i].localPosition = missilesOrig[i];
-                                Vector3 bla = Vector3.zero;
                                 Quaternion fa = missiles[i].localRotation;
-                                fa.eulerAngles = bla;
+                                fa.eulerAngles = Vector3.zero;
                                 missiles[i].localRotation = fa;
                                 sonicBoom.Play();
                                 targetAttained.enabled = true;
@@ -730,9 +713,8 @@ public class drone : MonoBehaviour
                 if (tracingIter == 4 * l)
                 {
                     bullets[l].renderer.enabled = true;
-                    Vector3 bla = Vector3.zero;
                     Quaternion fa = bullets[l].localRotation;
-                    fa.eulerAngles = bla;
+                    fa.eulerAngles = Vector3.zero;
                     bullets[l].localRotation = fa;
                     bullets[l].transform.localPosition = posOrig[l];
                 }
@@ -754,9 +736,8 @@ public class drone : MonoBehaviour
                             PlayerPrefs.SetInt("trollsToast" + o.ToString(), 1);
                             PlayerPrefs.SetInt(trolls[o].name + "sToast", 1 + PlayerPrefs.GetInt(trolls[o].name + "sToast"));
                             bullets[l].localPosition = posOrig[l];
-                            Vector3 bla = Vector3.zero;
                             Quaternion fa = bullets[l].localRotation;
-                            fa.eulerAngles = bla;
+                            fa.eulerAngles = Vector3.zero;
                             bullets[l].localRotation = fa;
                             sonicBoom.Play();
                             targetAttained.enabled = true;
@@ -776,12 +757,11 @@ public class drone : MonoBehaviour
         }
         CollisionFlags flags = controller.Move(moveDirection);
         // Keeps the drone at least 1 unit above ground after the move.
-        if (transform.position.y < (float)1)
+        if (transform.position.y < 1)
         {
-            float y_ = (float)1;
-            Vector3 _ = transform.position;
-            float _x_ = _.y = y_;
-            Vector3 __ = transform.position = _;
+            Vector3 pos = transform.position;
+            pos.y = 1;
+            transform.position = pos;
         }
         if (incoming != null)
         {
@@ -800,7 +780,7 @@ public class drone : MonoBehaviour
 
     public virtual void LateUpdate()
     {
-        if (Time.timeScale < (float)0.0001) return;
+        if (Time.timeScale < 0.0001f) return;
         // Missiles that are not in flight follow their attach points every frame, after Update has
         // moved the drone.
         if (firing[0] == 0)
@@ -844,18 +824,13 @@ public class drone : MonoBehaviour
         lockPlane1.transform.position = lock1;
         // A held lock uses a wider radius (0.2) than a fresh one (0.05), so the lock does not
         // flicker when the markers drift slightly apart.
-        float rr = (float)0.05;
-        if (mlock[i]
-        != 0) rr = (float)0.2;
-        bool near = (
-            lockPlane1.transform.position - lockPlane0.transform.position).magnitude < rr;
-        bool closeenough = (
-            lockPlane1.transform.position - lockPlane0.transform.position).magnitude < (float)0.3;
-        lockPlane0.enabled = mindist < (float)900 && (!near
-        ) && closeenough;
-        lockPlane0b.enabled = mindist < (float)900 && (near
-        ) && closeenough;
-        lockPlane1.enabled = mindist < (float)900 && closeenough;
+        float rr = 0.05f;
+        if (mlock[i] != 0) rr = 0.2f;
+        bool near = (lockPlane1.transform.position - lockPlane0.transform.position).magnitude < rr;
+        bool closeenough = (lockPlane1.transform.position - lockPlane0.transform.position).magnitude < 0.3f;
+        lockPlane0.enabled = mindist < 900 && !near && closeenough;
+        lockPlane0b.enabled = mindist < 900 && near && closeenough;
+        lockPlane1.enabled = mindist < 900 && closeenough;
         int j;
         for (j = 0; j < trolls.Length; j++)
         {
