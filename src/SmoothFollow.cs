@@ -511,7 +511,7 @@ public class SmoothFollow : MonoBehaviour {
 		//disable hide down arrow menu switch
 		PlayerPrefs.SetInt("mainGUI0disabled", (mainGUIinit == 0) ? 0 : 1);
 
-		float inc2 = (Screen.width >= 970) ? 6 : (float)4.4;
+		float inc2 = (Screen.width >= 970) ? 6 : 4.4f;
 		// Read each frame and scaled by 6 on screens at least 970 px wide, otherwise by 4.4; the
 		// result is never used below.
 		int p2 = (int)(inc2*PlayerPrefs.GetFloat("throttleAng"));

@@ -150,7 +150,7 @@ public class dozer : MonoBehaviour
 				mat0.mainTextureOffset=v;
 				// Wraps the scrolling track texture before its offset grows without limit.
 				if(mat0.mainTextureOffset.x<-10){
-					f = (float)0.05;
+					f = 0.05f;
 					v = mat0.mainTextureOffset;
 					v.x=f;
 					mat0.mainTextureOffset=v;
@@ -160,7 +160,7 @@ public class dozer : MonoBehaviour
 				v.x=f;
 				mat1.mainTextureOffset=v;
 				if(mat1.mainTextureOffset.x<-10){
-					f = (float)0.05;
+					f = 0.05f;
 					v = mat1.mainTextureOffset;
 					v.x=f;
 					mat1.mainTextureOffset=v;
